@@ -49,7 +49,7 @@ namespace SelnoFen
         }
         public static byte[] Compress(byte[] src)
         {
-            byte[] dest = new byte[src.Length * 2];
+            byte[] dest = new byte[src.Length * 2 + 4];
             int srcPos = 0;
             int destPos = 4;
             dest[0] = 0x10;

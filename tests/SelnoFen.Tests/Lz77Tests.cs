@@ -14,6 +14,13 @@ namespace SelnoFen.Tests
         }
 
         [Fact]
+        public void A_three_byte_input_compresses_and_decompresses_back()
+        {
+            byte[] src = { 7, 8, 9 };
+            Assert.Equal(src, Lz77.Decompress(Lz77.Compress(src)));
+        }
+
+        [Fact]
         public void Decompress_copies_literals_and_back_references()
         {
             Assert.Equal(Encoding.ASCII.GetBytes("abcabcabc"), Lz77.Decompress(block));
