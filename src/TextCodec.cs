@@ -66,7 +66,7 @@ namespace SelnoFen
             List<byte> bin = new List<byte>();
             foreach (Char chr in str)
             {
-                bin.AddRange(char_to_bin(chr.ToString()));
+                bin.AddRange(char_to_bin(chr.ToString()) ?? new byte[0]);
             }
             return bin.ToArray();
         }

@@ -9,6 +9,7 @@ namespace SelnoFen.Tests
         {
             Assert.Equal(new byte[] { 0x41, 0x20, 0x82, 0xb1, 0x81, 0x42 }, TextCodec.str_to_bin("A こ。"));
             Assert.Equal(new byte[] { 0x82, 0xf1 }, TextCodec.char_to_bin("ん"));
+            Assert.Equal(new byte[] { 0x41, 0x42 }, TextCodec.str_to_bin("A漢B"));
         }
 
         [Fact]
