@@ -92,9 +92,9 @@ namespace SelnoFen
             Array.Resize(ref dest, LZ77len(dest));
             return dest;
         }
-        private static int search_comp(byte[] dst, int pos)
+        private static int search_comp(byte[] src, int pos)
         {
-            int len = dst.Length;
+            int len = src.Length;
             int npos = pos - 2;
             int length = 0;
             int j = 0;
@@ -104,8 +104,8 @@ namespace SelnoFen
                 {
                     int n = 0;
                     while ((pos + length < len)
-                        && (dst[npos + length] == dst[pos + length])
-                        && (dst[npos + length] == dst[pos + length - n]))
+                        && (src[npos + length] == src[pos + length])
+                        && (src[npos + length] == src[pos + length - n]))
                     {
                         if (pos - n == npos + length)
                             n += (pos - npos) << 1;
