@@ -13,7 +13,7 @@ namespace SelnoFen
             byte[] dest = new byte[size];
             int srcPos = 4;
             int destPos = 0;
-            int pos, _len;
+            int _len;
             long opos;
             len = size;
             while (len > 0)
@@ -27,7 +27,7 @@ namespace SelnoFen
                         if (srcPos + 1 >= src.Length) return null;
                         int tmp = (src[srcPos++] * 256 | src[srcPos++]);
                         _len = (tmp >> 12) + 3;
-                        if ((opos = destPos - (pos = tmp & 0xFFF) - 1) < 0) return null;
+                        if ((opos = destPos - (tmp & 0xFFF) - 1) < 0) return null;
                         for (j = 0; j <= _len - 1; j++)
                         {
                             dest[destPos++] = dest[opos++];
@@ -126,10 +126,8 @@ namespace SelnoFen
 
             length -= 3;
             length <<= 12;
-            int r;
             pos -= npos + 1;
-            r = pos & 0xFFF;
-            length |= r;
+            length |= pos & 0xFFF;
             return length;
 
         }
@@ -143,7 +141,7 @@ namespace SelnoFen
             byte[] dest = new byte[size];
             int srcPos = 4;
             int destPos = 0;
-            int pos, _len;
+            int _len;
             long opos;
             len = size;
             while (len > 0)
@@ -157,7 +155,7 @@ namespace SelnoFen
                         if (srcPos + 1 >= src.Length) return 0;
                         int tmp = (src[srcPos++] * 256 | src[srcPos++]);
                         _len = (tmp >> 12) + 3;
-                        if ((opos = destPos - (pos = tmp & 0xFFF) - 1) < 0) return 0;
+                        if ((opos = destPos - (tmp & 0xFFF) - 1) < 0) return 0;
                         for (j = 0; j <= _len - 1; j++)
                         {
                             dest[destPos++] = dest[opos++];
