@@ -13,7 +13,7 @@ namespace SelnoFen
             byte[] dest = new byte[size];
             int srcPos = 4;
             int destPos = 0;
-            int _len;
+            int copyLen;
             long opos;
             len = size;
             while (len > 0)
@@ -26,9 +26,9 @@ namespace SelnoFen
                     {
                         if (srcPos + 1 >= src.Length) return null;
                         int tmp = (src[srcPos++] * 256 | src[srcPos++]);
-                        _len = (tmp >> 12) + 3;
+                        copyLen = (tmp >> 12) + 3;
                         if ((opos = destPos - (tmp & 0xFFF) - 1) < 0) return null;
-                        for (j = 0; j <= _len - 1; j++)
+                        for (j = 0; j <= copyLen - 1; j++)
                         {
                             dest[destPos++] = dest[opos++];
                             if (--len == 0)
@@ -141,7 +141,7 @@ namespace SelnoFen
             byte[] dest = new byte[size];
             int srcPos = 4;
             int destPos = 0;
-            int _len;
+            int copyLen;
             long opos;
             len = size;
             while (len > 0)
@@ -154,9 +154,9 @@ namespace SelnoFen
                     {
                         if (srcPos + 1 >= src.Length) return 0;
                         int tmp = (src[srcPos++] * 256 | src[srcPos++]);
-                        _len = (tmp >> 12) + 3;
+                        copyLen = (tmp >> 12) + 3;
                         if ((opos = destPos - (tmp & 0xFFF) - 1) < 0) return 0;
-                        for (j = 0; j <= _len - 1; j++)
+                        for (j = 0; j <= copyLen - 1; j++)
                         {
                             dest[destPos++] = dest[opos++];
                             if (--len == 0)
